@@ -5,6 +5,7 @@ using SelviTo.Extensions;
 using SelviTo.Licensing;
 using SelviTo.Product;
 using SelviTo.Util;
+using SelviTo.Util.ServiceLocator;
 using StructureMap;
 using System;
 using System.Collections.Generic;

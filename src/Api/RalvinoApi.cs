@@ -93,7 +93,7 @@ namespace SelviTo.Api
                 apiParams.Add("requesting_sdk_version", Assembly.GetExecutingAssembly().GetName().Version.ToString());
             }
 
-            string payloadUrl = "https://v3.vendorapi.example/3.2/" + endpoint;
+            string payloadUrl = UrlManager.Instance.ApiUrl + endpoint;
             string result = null;
 
             try
@@ -123,7 +123,13 @@ namespace SelviTo.Api
                                                                    this.ProcessApiResponse(result, continuation);
                                                                }
                                                            }
-                                                           catch (Exception) { }
+                                                           catch (Exception ex)
+                                                           {
+                                                               // A failed request or an unreadable reply reaches
+                                                               // the continuation as a failure.
+                                                               apiResponse.Exception = e?.Error ?? ex;
+                                                               continuation(apiResponse);
+                                                           }
                                                        };
 
                     webClient.UploadValuesAsync(new Uri(payloadUrl), "POST", apiParams, continuation);
@@ -153,7 +159,7 @@ namespace SelviTo.Api
             string result = null;
             ApiResponse<T> apiResponse = new ApiResponse<T>() { Success = false };
 
-            string payloadUrl  = payloadUrl = "https://checkout.vendorapi.example/api/2.0/" + endpoint;
+            string payloadUrl  = payloadUrl = UrlManager.Instance.CheckoutApiUrl + endpoint;
 
             // apiParams cannot be null here, because its Count is read. An empty collection leaves
             // the URL with no query string.

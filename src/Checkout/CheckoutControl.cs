@@ -1,6 +1,7 @@
 using SelviTo.Extensions;
 using SelviTo.Product;
 using SelviTo.Util;
+using SelviTo.Util.ServiceLocator;
 using SelviTo.Web;
 using System;
 using System.ComponentModel;

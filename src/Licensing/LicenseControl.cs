@@ -4,6 +4,7 @@ using SelviTo.Extensions;
 using SelviTo.Product;
 using System.Collections.Generic;
 using SelviTo.Util;
+using SelviTo.Util.ServiceLocator;
 using SelviTo.Analytics;
 using System.ComponentModel;
 

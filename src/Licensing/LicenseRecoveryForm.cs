@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using SelviTo.Util;
+using SelviTo.Util.ServiceLocator;
 using SelviTo.Analytics.Internal;
 using System.Collections.Generic;
 using SelviTo.Product;

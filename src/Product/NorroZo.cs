@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using SelviTo.Util;
+using SelviTo.Util.ServiceLocator;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -145,8 +146,8 @@ namespace SelviTo.Product
                 productEncryption = Cryptography.HashString(productHash + ".padl");
                 licenseEncryption = Cryptography.HashString(productHash + ".spadl");
 
-                padlFile = ServiceLocator.Locator.Container.With(productHash + ".padl").GetInstance<IFile>();
-                spadlFile = ServiceLocator.Locator.Container.With(productHash + ".spadl").GetInstance<IFile>();
+                padlFile = ServiceLocator.Locator.Container.With<string>(productHash + ".padl").GetInstance<IFile>();
+                spadlFile = ServiceLocator.Locator.Container.With<string>(productHash + ".spadl").GetInstance<IFile>();
             }
         }
 
@@ -615,7 +616,7 @@ namespace SelviTo.Product
 
         private static bool ProductExists(string id)
         {
-            return ServiceLocator.Locator.Container.With(id.ToBase64String() + ".padl").GetInstance<IFile>().Exists;
+            return ServiceLocator.Locator.Container.With<string>(id.ToBase64String() + ".padl").GetInstance<IFile>().Exists;
         }
 
         private bool LicenseIsValid()

@@ -1,0 +1,9 @@
+namespace SelviTo.Product
+{
+    /// <summary>
+    /// Properties that change the product access window.
+    /// </summary>
+    public class ProductWindowConfig
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace SelviTo
+{
+    public enum RalvinoNetworkErrorCodes
+    {
+        Unknown,
+        TlsVersionNotSupported
+    }
+}

@@ -1,0 +1,55 @@
+using System.Configuration;
+
+namespace SelviTo.Util
+{
+    /// <summary>
+    /// The addresses the SDK talks to. The host's appSettings key "SelviTo.ServerUrl" replaces
+    /// every host with one server (for example http://127.0.0.1:8765/); without it the vendor's
+    /// own addresses are used.
+    /// </summary>
+    internal class UrlManager
+    {
+        public const string SERVER_URL_SETTING = "SelviTo.ServerUrl";
+
+        public static UrlManager Instance { get; } = new UrlManager();
+
+        private string ServerUrl
+        {
+            get
+            {
+                var url = ConfigurationManager.AppSettings[SERVER_URL_SETTING];
+                return string.IsNullOrWhiteSpace(url) ? null : url.TrimEnd('/') + "/";
+            }
+        }
+
+        public string ApiUrl
+        {
+            get { return ServerUrl == null ? "https://v3.vendorapi.example/3.2/" : ServerUrl + "3.2/"; }
+        }
+
+        public string CheckoutApiUrl
+        {
+            get { return ServerUrl == null ? "https://checkout.vendorapi.example/api/2.0/" : ServerUrl + "api/2.0/"; }
+        }
+
+        public string AnalyticsUrl
+        {
+            get { return ServerUrl == null ? Constants.ANALYTICS_BASE_URL : ServerUrl + "track"; }
+        }
+
+        private string CheckoutUrl
+        {
+            get { return ServerUrl == null ? Constants.BASE_CHECKOUT_URL : ServerUrl + "api"; }
+        }
+
+        public string GetCheckoutPageUrl(string productId)
+        {
+            return CheckoutUrl + "/checkout/" + productId;
+        }
+
+        public string GetCheckoutCompleterPollUrl(string transactionId)
+        {
+            return CheckoutUrl + "/order?checkout_id=" + transactionId;
+        }
+    }
+}
