@@ -10,6 +10,18 @@ if ! dpkg -s mono-devel libgdiplus xvfb xauth >/dev/null 2>&1; then
 fi
 
 dotnet build tests/SelviTo.Tests -c Release -nologo -v q
+dotnet build stubs/VendorServer -c Release -nologo -v q
+
+# The stand-in vendor server that the tests' App.config points the SDK at, stopped on exit.
+port=18765
+export SELVITO_SERVER_LOG=/tmp/selvito-server.log
+dotnet stubs/VendorServer/bin/Release/net10.0/VendorServer.dll "$port" >"$SELVITO_SERVER_LOG" 2>&1 &
+server=$!
+trap 'kill "$server" 2>/dev/null' EXIT
+for _ in $(seq 50); do
+    grep -q listening "$SELVITO_SERVER_LOG" && break
+    sleep 0.2
+done
 
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 cd tests/SelviTo.Tests/bin/Release/net48

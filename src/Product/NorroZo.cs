@@ -546,6 +546,7 @@ namespace SelviTo.Product
                             if (result.Response.DiscountPercentage.ContainsKey(currency)) DiscountPercent = decimal.Parse(result.Response.DiscountPercentage[currency].ToString());
                         }
                     }
+                    SaveProductFile();
                     refreshCallback.Invoke(true);
                 });
 

@@ -13,13 +13,15 @@ namespace SelviTo.Util
 
         public static UrlManager Instance { get; } = new UrlManager();
 
-        private string ServerUrl
+        private string serverUrl = ConfigurationManager.AppSettings[SERVER_URL_SETTING];
+
+        /// <summary>
+        /// Read from the host's config file once, when the SDK first needs an address.
+        /// </summary>
+        internal string ServerUrl
         {
-            get
-            {
-                var url = ConfigurationManager.AppSettings[SERVER_URL_SETTING];
-                return string.IsNullOrWhiteSpace(url) ? null : url.TrimEnd('/') + "/";
-            }
+            get { return string.IsNullOrWhiteSpace(serverUrl) ? null : serverUrl.TrimEnd('/') + "/"; }
+            set { serverUrl = value; }
         }
 
         public string ApiUrl

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
+using System.Diagnostics;
 using SelviTo.Extensions;
 using SelviTo.Product;
 using SelviTo.Util;
@@ -37,8 +39,35 @@ namespace SelviTo.Tests
             };
         }
 
+        /// <summary>
+        /// Runs the test as a host's UI thread: the SDK's web replies come back to this thread,
+        /// and are handled while a test waits.
+        /// </summary>
+        public static void OnUiThread()
+        {
+            if (!(SynchronizationContext.Current is WindowsFormsSynchronizationContext))
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            }
+        }
+
+        /// <summary>
+        /// Handles the UI thread's messages until the condition holds or the time is up.
+        /// </summary>
+        public static bool PumpUntil(Func<bool> condition, int timeoutMs = 20000)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition() && clock.ElapsedMilliseconds < timeoutMs)
+            {
+                Application.DoEvents();
+                Thread.Sleep(5);
+            }
+            return condition();
+        }
+
         public static void Reset()
         {
+            OnUiThread();
             try
             {
                 Ralvino.Instance.Reset();
@@ -59,6 +88,37 @@ namespace SelviTo.Tests
             return productId;
         }
 
+        /// <summary>
+        /// Starts the SDK afresh for a product of the stand-in server's catalogue, as on a machine
+        /// that has never run it.
+        /// </summary>
+        public static NorroZo ConfigureCatalogueProduct(string productId, NorroZoConfig config = null)
+        {
+            Reset();
+            File.Delete(ProductFilePath(productId, ".padl"));
+            File.Delete(ProductFilePath(productId, ".spadl"));
+            Util.ServiceLocator.ServiceLocator.Locator.GetInstance<Security.ICredentialManager>().RemoveCredential(productId);
+            Ralvino.Configure(ApiKey, VendorId, productId, config ?? new NorroZoConfig());
+            return Ralvino.Instance.Product;
+        }
+
+        /// <summary>
+        /// Points the SDK at another server while the action runs.
+        /// </summary>
+        public static void WithServerAt(string url, Action action)
+        {
+            var original = UrlManager.Instance.ServerUrl;
+            UrlManager.Instance.ServerUrl = url;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                UrlManager.Instance.ServerUrl = original;
+            }
+        }
+
         public static string ProductFilePath(string productId, string extension)
         {
             var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), AssemblyHelper.GetEntryAssemblyName());
@@ -70,10 +130,10 @@ namespace SelviTo.Tests
         /// </summary>
         public static T Wait<T>(Func<Action<T>, bool> start, int timeoutMs = 20000)
         {
-            var done = new ManualResetEventSlim();
+            var done = false;
             T result = default(T);
-            start(value => { result = value; done.Set(); });
-            Assert.True(done.Wait(timeoutMs), "no result within the timeout");
+            start(value => { result = value; done = true; });
+            Assert.True(PumpUntil(() => done, timeoutMs), "no result within the timeout");
             return result;
         }
     }

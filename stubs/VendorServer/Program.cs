@@ -1,0 +1,246 @@
+// Stand-in for the vendor's servers (API, checkout API and analytics), which can't be had here.
+// An HttpListener bound to 127.0.0.1 on the port it is given answers from its own catalogue
+// (catalogue.json) in the shapes the SDK's reply classes read. It stands in for the licence
+// server too, so it refuses every activation and verification.
+// Usage: VendorServer <port> [catalogue.json]
+using System.Collections.Specialized;
+using System.Net;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Web;
+using SelviTo;
+
+var port = int.Parse(args[0]);
+var cataloguePath = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "catalogue.json");
+var server = new VendorServer(JsonNode.Parse(File.ReadAllText(cataloguePath)).AsObject());
+
+var listener = new HttpListener();
+listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+listener.Start();
+Console.WriteLine($"listening on http://127.0.0.1:{port}/");
+
+while (true)
+{
+    var context = listener.GetContext();
+    try
+    {
+        server.Handle(context);
+    }
+    catch (Exception ex)
+    {
+        Console.WriteLine($"error {context.Request.Url}: {ex.Message}");
+        context.Response.StatusCode = 500;
+        context.Response.Close();
+    }
+}
+
+class VendorServer
+{
+    private const int InvalidCredentials = 100;
+    private const int UnknownProduct = 101;
+    private const int LicenceRefused = 104;
+    private const int NoOrders = 105;
+    private const int UnknownActivation = 106;
+
+    private readonly JsonObject catalogue;
+    private readonly List<Order> orders = new List<Order>();
+
+    public VendorServer(JsonObject catalogue)
+    {
+        this.catalogue = catalogue;
+    }
+
+    private JsonObject Products => catalogue["products"].AsObject();
+
+    public void Handle(HttpListenerContext context)
+    {
+        var request = context.Request;
+        var path = request.Url.AbsolutePath.Trim('/');
+        var values = HttpUtility.ParseQueryString(request.Url.Query);
+        if (request.HttpMethod == "POST" && request.ContentType != null && request.ContentType.StartsWith("application/x-www-form-urlencoded"))
+        {
+            values.Add(HttpUtility.ParseQueryString(ReadBody(request)));
+        }
+
+        if (path.StartsWith("3.2/"))
+        {
+            Reply(context, Api(path.Substring(4), values));
+        }
+        else if (path.StartsWith("api/2.0/"))
+        {
+            Reply(context, CheckoutApi(path.Substring(8), values));
+        }
+        else if (path == "track")
+        {
+            Track(ReadBody(request));
+            Reply(context, new JsonObject { ["success"] = true });
+        }
+        else
+        {
+            context.Response.StatusCode = 404;
+            context.Response.Close();
+        }
+    }
+
+    private JsonObject Api(string endpoint, NameValueCollection values)
+    {
+        if (values["api_key"] != (string)catalogue["api_key"] || values["vendor_id"] != (string)catalogue["vendor_id"])
+        {
+            return Error(InvalidCredentials, "The api key or vendor id is not valid.");
+        }
+
+        if (endpoint == Constants.ENDPOINT_LICENSE_VERIFY)
+        {
+            return Error(LicenceRefused, "The licence " + values["license_key"] + " is no longer valid.");
+        }
+
+        var product = Products[values["product_id"] ?? ""]?.AsObject();
+        if (product == null)
+        {
+            return Error(UnknownProduct, "The product " + values["product_id"] + " does not exist.");
+        }
+
+        switch (endpoint)
+        {
+            case Constants.ENDPOINT_PRODUCT_DATA:
+                return Success(ProductData(product));
+            case Constants.ENDPOINT_LICENSE_ACTIVATE:
+                return Error(LicenceRefused, "The licence " + values["license_key"] + " is not valid for " + product["name"] + ".");
+            case Constants.ENDPOINT_LICENSE_DEACTIVATE:
+                return Error(UnknownActivation, "The activation " + values["activation_id"] + " is not known.");
+            case Constants.ENDPOINT_TOOLS_LIST:
+                var tools = new JsonArray();
+                var plan = (string)product["analytics"]?["plan_uid"];
+                if (plan != null)
+                {
+                    tools.Add(new JsonObject { ["tool"] = "analytics", ["plan"] = new JsonObject { ["uid"] = plan } });
+                }
+                return Success(tools);
+            case Constants.ENDPOINT_TOOLS_KEYS:
+                var uid = (string)product["analytics"]?["plan_uid"];
+                if (uid == null || uid != values["uid"])
+                {
+                    return Error(UnknownProduct, "The plan " + values["uid"] + " does not exist.");
+                }
+                return Success(new JsonObject { [uid] = (string)product["analytics"]["write_key"] });
+            default:
+                return Error(UnknownProduct, "Unknown endpoint " + endpoint + ".");
+        }
+    }
+
+    private JsonObject CheckoutApi(string endpoint, NameValueCollection values)
+    {
+        switch (endpoint)
+        {
+            case Constants.ENDPOINT_PRICES:
+                var found = new JsonArray();
+                foreach (var id in (values["product_ids"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    var product = Products[id]?.AsObject();
+                    if (product == null)
+                    {
+                        return Error(UnknownProduct, "The product " + id + " does not exist.");
+                    }
+                    var currency = (string)product["currency"];
+                    var price = product["prices"][currency];
+                    found.Add(new JsonObject
+                    {
+                        ["product_id"] = int.Parse(id),
+                        ["product_title"] = (string)product["name"],
+                        ["currency"] = currency,
+                        ["price"] = new JsonObject { ["gross"] = (decimal)price["current"], ["net"] = (decimal)price["current"], ["tax"] = 0 },
+                        ["list_price"] = new JsonObject { ["gross"] = (decimal)price["base"], ["net"] = (decimal)price["base"], ["tax"] = 0 }
+                    });
+                }
+                return Success(new JsonObject { ["products"] = found });
+            case Constants.ENDPOINT_USER_HISTORY:
+                if (values["api_key"] != (string)catalogue["api_key"])
+                {
+                    return Error(InvalidCredentials, "The api key is not valid.");
+                }
+                var email = values["email"] ?? "";
+                var count = orders.Count(o => o.Email.Equals(email, StringComparison.OrdinalIgnoreCase) && (values["product_id"] == null || o.ProductId == values["product_id"]));
+                if (count == 0)
+                {
+                    return Error(NoOrders, "No orders were found for " + email + ".");
+                }
+                var reply = Success(null);
+                reply["message"] = "We have sent the licences of " + count + " order(s) to " + email + ".";
+                return reply;
+            default:
+                return Error(UnknownProduct, "Unknown endpoint " + endpoint + ".");
+        }
+    }
+
+    private JsonObject ProductData(JsonObject product)
+    {
+        var current = new JsonObject();
+        var basePrices = new JsonObject();
+        var discounts = new JsonObject();
+        var percentages = new JsonObject();
+        foreach (var (currency, price) in product["prices"].AsObject())
+        {
+            decimal now = (decimal)price["current"], was = (decimal)price["base"];
+            current[currency] = now;
+            basePrices[currency] = was;
+            discounts[currency] = was - now;
+            percentages[currency] = was == 0 ? 0 : Math.Round(100 * (was - now) / was, 2);
+        }
+
+        var trial = product["trial"];
+        return new JsonObject
+        {
+            ["name"] = (string)product["name"],
+            ["vendor_name"] = (string)product["vendor_name"],
+            ["image"] = (string)product["image"],
+            ["current_prices"] = current,
+            ["base_prices"] = basePrices,
+            ["discount_value"] = discounts,
+            ["discount_percentage"] = percentages,
+            ["trial"] = trial == null ? null : new JsonObject { ["duration"] = (int)trial["days"], ["text"] = (string)trial["text"] }
+        };
+    }
+
+    /// <summary>
+    /// Writes one line per event: its action, its write key and the product that key belongs to.
+    /// </summary>
+    private void Track(string body)
+    {
+        var analyticsEvent = JsonNode.Parse(body);
+        var writeKey = (string)analyticsEvent["write_key"];
+        var product = Products.FirstOrDefault(p => (string)p.Value["analytics"]?["write_key"] == writeKey).Key ?? "unknown";
+        Console.WriteLine($"event {analyticsEvent["action_name"]} write_key={writeKey} product={product}");
+    }
+
+    private static JsonObject Success(JsonNode response)
+    {
+        return new JsonObject { ["success"] = true, ["response"] = response };
+    }
+
+    private static JsonObject Error(int code, string message)
+    {
+        return new JsonObject
+        {
+            ["success"] = false,
+            ["error"] = new JsonObject { ["code"] = code, ["message"] = message, ["domain"] = Constants.PADDLEAPI_ERROR_DOMAIN }
+        };
+    }
+
+    private static string ReadBody(HttpListenerRequest request)
+    {
+        using var reader = new StreamReader(request.InputStream, request.ContentEncoding ?? Encoding.UTF8);
+        return reader.ReadToEnd();
+    }
+
+    private static void Reply(HttpListenerContext context, JsonObject reply)
+    {
+        var bytes = Encoding.UTF8.GetBytes(reply.ToJsonString());
+        context.Response.ContentType = "application/json";
+        context.Response.ContentLength64 = bytes.Length;
+        context.Response.OutputStream.Write(bytes);
+        context.Response.Close();
+    }
+
+    private record Order(string CheckoutId, string ProductId, string Email, string LicenceCode);
+}
