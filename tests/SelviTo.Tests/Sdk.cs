@@ -119,6 +119,23 @@ namespace SelviTo.Tests
             }
         }
 
+        /// <summary>
+        /// What the stand-in server has printed since this call, its events among them.
+        /// </summary>
+        public static Func<string> ServerOutputFromNow()
+        {
+            var path = Environment.GetEnvironmentVariable("SELVITO_SERVER_LOG");
+            var start = new FileInfo(path).Length;
+            return () =>
+            {
+                using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    stream.Seek(start, SeekOrigin.Begin);
+                    return new StreamReader(stream).ReadToEnd();
+                }
+            };
+        }
+
         public static string ProductFilePath(string productId, string extension)
         {
             var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), AssemblyHelper.GetEntryAssemblyName());

@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using SelviTo.Analytics;
+using SelviTo.Util.ServiceLocator;
+using Xunit;
+
+namespace SelviTo.Tests
+{
+    public class AnalyticsTests
+    {
+        private const string Tracked = "write_key=write-key-500100 product=500100";
+
+        private static Func<string> ConfigureTrackedProduct()
+        {
+            RalvinoSettings.Default.AnalyticsOptedIn = true;
+            var output = Sdk.ServerOutputFromNow();
+            Sdk.ConfigureCatalogueProduct("500100");
+            Assert.True(Sdk.PumpUntil(() => output().Contains("event PSDK.Licensing.Start " + Tracked)));
+            return output;
+        }
+
+        [Fact]
+        public void Configure_StoresTheAnalyticsKeysAndTracksTheLaunch()
+        {
+            RalvinoSettings.Default.AnalyticsPlans = RalvinoSettings.Default.AnalyticsWriteKeys = "";
+            RalvinoSettings.Default.FirstLaunch = true;
+
+            var output = ConfigureTrackedProduct();
+
+            Assert.Equal("plan-500100", JsonConvert.DeserializeObject<Dictionary<string, string>>(RalvinoSettings.Default.AnalyticsPlans)["500100"]);
+            Assert.Equal("write-key-500100", JsonConvert.DeserializeObject<Dictionary<string, string>>(RalvinoSettings.Default.AnalyticsWriteKeys)["500100"]);
+            Assert.Contains("event PSDK.Install " + Tracked, output());
+            Assert.Contains("event PSDK.Launch " + Tracked, output());
+
+            var again = ConfigureTrackedProduct();
+            Assert.Contains("event PSDK.Launch " + Tracked, again());
+            Assert.True(Sdk.PumpUntil(() => again().Contains("event App.launched " + Tracked)));
+            Assert.DoesNotContain("PSDK.Install", again());
+        }
+
+        [Fact]
+        public void Tracking_StopsForAProductWithoutAnalytics()
+        {
+            ConfigureTrackedProduct();
+            Sdk.ConfigureCatalogueProduct("500200");
+            Sdk.PumpUntil(() => false, 1000);
+            var output = Sdk.ServerOutputFromNow();
+
+            new AnalyticsHelper().Track("Exported", null);
+
+            Sdk.PumpUntil(() => false, 1000);
+            Assert.DoesNotContain("PSDK.Custom.Exported", output());
+        }
+
+        [Fact]
+        public void Track_SendsCustomEventsAndRefusesTheSdksOwnPrefix()
+        {
+            var output = ConfigureTrackedProduct();
+            var analytics = new AnalyticsHelper();
+
+            analytics.Track("Exported", new Dictionary<string, string> { { "format", "png" } });
+
+            Assert.True(Sdk.PumpUntil(() => output().Contains("event PSDK.Custom.Exported " + Tracked)));
+            Assert.Throws<RalvinoException>(() => analytics.Track("PSDK.Exported", null));
+        }
+
+        [Fact]
+        public void DisableTracking_StopsSendingUntilEnabledAgain()
+        {
+            ConfigureTrackedProduct();
+            var analytics = new AnalyticsHelper();
+            var output = Sdk.ServerOutputFromNow();
+
+            analytics.DisableTracking();
+            analytics.Track("WhileOptedOut", null);
+            analytics.EnableTracking();
+            analytics.Track("WhileOptedIn", null);
+
+            Assert.True(Sdk.PumpUntil(() => output().Contains("event PSDK.Custom.WhileOptedIn")));
+            Assert.DoesNotContain("WhileOptedOut", output());
+        }
+
+        [Fact]
+        public void EnableOptIn_AsksUntilTheUserHasAnswered()
+        {
+            ConfigureTrackedProduct();
+            var analytics = new AnalyticsHelper();
+            RalvinoSettings.Default.AnalyticsOptInSetByUser = false;
+
+            var asked = AnswerNextQuestion("No", analytics.EnableOptIn);
+            Assert.Equal("Help improve this application", asked);
+            Assert.False(RalvinoSettings.Default.AnalyticsOptedIn);
+            Assert.True(RalvinoSettings.Default.AnalyticsOptInSetByUser);
+
+            analytics.EnableOptIn();
+            Assert.False(RalvinoSettings.Default.AnalyticsOptedIn);
+
+            RalvinoSettings.Default.AnalyticsOptInSetByUser = false;
+            AnswerNextQuestion("Yes", analytics.EnableOptIn);
+            Assert.True(RalvinoSettings.Default.AnalyticsOptedIn);
+        }
+
+        [Fact]
+        public void DeviceInfo_ReadsThisMachinesHardware()
+        {
+            var device = ServiceLocator.Locator.GetInstance<IDeviceInfo>();
+            var cpu = File.ReadLines("/proc/cpuinfo").First(l => l.StartsWith("model name")).Split(':')[1].Trim();
+            var memoryKb = double.Parse(File.ReadLines("/proc/meminfo").First(l => l.StartsWith("MemTotal")).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[1]);
+
+            Assert.Equal(cpu, device.GetCpuName());
+            Assert.Equal((int)Math.Round(memoryKb / 1024), device.GetRamSize());
+            Assert.NotEqual("Unknown", device.GetModelName());
+        }
+
+        /// <summary>
+        /// Clicks the named button of the message box that the action shows, and returns its title.
+        /// </summary>
+        private static string AnswerNextQuestion(string button, Action action)
+        {
+            string text = null;
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var box = Application.OpenForms.Cast<Form>().LastOrDefault();
+                var answer = box?.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == button);
+                if (answer != null)
+                {
+                    timer.Stop();
+                    text = box.Text;
+                    answer.PerformClick();
+                }
+            };
+            timer.Start();
+            action();
+            timer.Dispose();
+            Assert.NotNull(text);
+            return text;
+        }
+    }
+}
