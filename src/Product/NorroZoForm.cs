@@ -1,29 +1,47 @@
+using System;
 using System.Windows.Forms;
 
 namespace SelviTo.Product
 {
-    /// <summary>
-    /// The built-in product access window, hosting a NorroZoControl.
-    /// </summary>
-    public class NorroZoForm : Form, IProductInfoWindow
+    public partial class NorroZoForm : Form, IProductInfoWindow
     {
-        private readonly NorroZoControl productControl;
-
-        public NorroZoForm()
+        public NorroZoControl NorroZoControl
         {
-            productControl = new NorroZoControl { Dock = DockStyle.Fill, parent = this };
-            Controls.Add(productControl);
-            ShowIcon = false;
+            get
+            {
+                return this.norroZoControl;
+            }
         }
 
         public NorroZo Product
         {
-            get { return productControl.Product; }
-            set { productControl.Product = value; }
+            get
+            {
+                return this.NorroZoControl.Product;
+            }
+            set
+            {
+                this.NorroZoControl.Product = value;
+            }
+        }
+
+        public NorroZoForm()
+        {
+            InitializeComponent();
+            // Lets the inner control close this form from its buttons.
+            norroZoControl.parent = this;
+            ShowIcon = false;
+        }
+
+        private void NorroZoForm_Load(object sender, EventArgs e)
+        {
+            TopMost = true;
+            Focus();
         }
 
         public void SetWindowConfig(ProductWindowConfig config)
         {
+            NorroZoControl.SetWindowConfig(config);
         }
 
         void IProductInfoWindow.ShowDialog()
@@ -33,7 +51,7 @@ namespace SelviTo.Product
 
         void IProductInfoWindow.Show()
         {
-            Show();
+            this.Show();
         }
     }
 }
