@@ -30,7 +30,7 @@ namespace SelviTo.Checkout
         internal Label labelCompleting;
 
         [DefaultValue(60)]
-        public int TimeOut { get; set; }
+        public int TimeOut { get; set; } = 60;
 
         [DefaultValue("Completing Purchase")]
         public string CompletingPurchaseText

@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 namespace SelviTo.Checkout
 {
@@ -18,8 +19,13 @@ namespace SelviTo.Checkout
     /// </summary>
     public class ProcessStatus
     {
+        [JsonProperty("order_id")]
         public string OrderId { get; set; }
+
+        [JsonProperty("customer_email")]
         public string CustomerEmail { get; set; }
+
+        [JsonProperty("license_code")]
         public string LicenseCode { get; set; }
     }
 

@@ -45,6 +45,7 @@ class VendorServer
 
     private readonly JsonObject catalogue;
     private readonly List<Order> orders = new List<Order>();
+    private readonly Dictionary<string, PendingCheckout> checkouts = new Dictionary<string, PendingCheckout>();
 
     public VendorServer(JsonObject catalogue)
     {
@@ -70,6 +71,18 @@ class VendorServer
         else if (path.StartsWith("api/2.0/"))
         {
             Reply(context, CheckoutApi(path.Substring(8), values));
+        }
+        else if (path.StartsWith("api/checkout/"))
+        {
+            Checkout(context, path.Substring(13), values);
+        }
+        else if (path == "api/order")
+        {
+            Reply(context, OrderState(values["checkout_id"]));
+        }
+        else if (path == "test/pay")
+        {
+            Reply(context, Pay(values["checkout_id"]));
         }
         else if (path == "track")
         {
@@ -160,7 +173,8 @@ class VendorServer
                     return Error(InvalidCredentials, "The api key is not valid.");
                 }
                 var email = values["email"] ?? "";
-                var count = orders.Count(o => o.Email.Equals(email, StringComparison.OrdinalIgnoreCase) && (values["product_id"] == null || o.ProductId == values["product_id"]));
+                int count;
+                lock (checkouts) count = orders.Count(o => o.Email.Equals(email, StringComparison.OrdinalIgnoreCase) && (values["product_id"] == null || o.ProductId == values["product_id"]));
                 if (count == 0)
                 {
                     return Error(NoOrders, "No orders were found for " + email + ".");
@@ -170,6 +184,92 @@ class VendorServer
                 return reply;
             default:
                 return Error(UnknownProduct, "Unknown endpoint " + endpoint + ".");
+        }
+    }
+
+    /// <summary>
+    /// The checkout page: a plain form for the product's price (or the override for its currency),
+    /// which posts to ".../submit"; the post records an unpaid checkout and sends the browser on
+    /// to the completion address with the new checkout id.
+    /// </summary>
+    private void Checkout(HttpListenerContext context, string rest, NameValueCollection values)
+    {
+        var productId = rest.Split('/')[0];
+        var product = Products[productId]?.AsObject();
+        if (product == null || values["vendor"] != (string)catalogue["vendor_id"])
+        {
+            Html(context, 404, "<p>This product can't be bought here.</p>");
+            return;
+        }
+
+        if (rest.EndsWith("/submit") && context.Request.HttpMethod == "POST")
+        {
+            var checkoutId = Guid.NewGuid().ToString("N");
+            lock (checkouts)
+            {
+                checkouts[checkoutId] = new PendingCheckout(productId, values["email"] ?? "", values["amount"], (string)product["currency"]);
+            }
+            context.Response.Redirect($"/api/checkout/complete?checkout_id={checkoutId}");
+            context.Response.Close();
+            return;
+        }
+
+        var currency = (string)product["currency"];
+        var amount = ((decimal)product["prices"][currency]["current"]).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        foreach (var price in values.GetValues("prices") ?? new string[0])
+        {
+            var parts = price.Split(':');
+            if (parts[0] == currency) amount = parts[1];
+        }
+
+        var email = HttpUtility.HtmlAttributeEncode(values["email"] ?? "");
+        Html(context, 200, $@"<h1>{product["name"]}</h1><form method=""post"" action=""/api/checkout/{productId}/submit?vendor={catalogue["vendor_id"]}"">
+<p>{amount} {currency}</p><input type=""hidden"" name=""amount"" value=""{amount}"">
+<label>Email <input name=""email"" value=""{email}""></label> <button type=""submit"">Pay</button></form>");
+    }
+
+    private JsonObject OrderState(string checkoutId)
+    {
+        lock (checkouts)
+        {
+            if (checkoutId == null || !checkouts.TryGetValue(checkoutId, out var checkout))
+            {
+                return Error(UnknownProduct, "The checkout " + checkoutId + " does not exist.");
+            }
+            if (checkout.Order == null)
+            {
+                return new JsonObject { ["state"] = "unpaid" };
+            }
+            return new JsonObject
+            {
+                ["state"] = "paid",
+                ["order_id"] = checkout.Order.OrderId,
+                ["customer_email"] = checkout.Order.Email,
+                ["license_code"] = checkout.Order.LicenceCode,
+                ["total"] = decimal.Parse(checkout.Amount, System.Globalization.CultureInfo.InvariantCulture),
+                ["currency"] = checkout.Currency
+            };
+        }
+    }
+
+    /// <summary>
+    /// Billing stays unpaid: only a test's own call here marks a checkout paid. It records the
+    /// order for user/history.
+    /// </summary>
+    private JsonObject Pay(string checkoutId)
+    {
+        lock (checkouts)
+        {
+            if (checkoutId == null || !checkouts.TryGetValue(checkoutId, out var checkout))
+            {
+                return Error(UnknownProduct, "The checkout " + checkoutId + " does not exist.");
+            }
+            if (checkout.Order == null)
+            {
+                checkout.Order = new Order(Guid.NewGuid().ToString("N").Substring(0, 10), checkout.ProductId, checkout.Email, Guid.NewGuid().ToString().ToUpperInvariant());
+                orders.Add(checkout.Order);
+            }
+            return Success(new JsonObject { ["order_id"] = checkout.Order.OrderId });
         }
     }
 
@@ -233,6 +333,16 @@ class VendorServer
         return reader.ReadToEnd();
     }
 
+    private static void Html(HttpListenerContext context, int status, string body)
+    {
+        var bytes = Encoding.UTF8.GetBytes("<!DOCTYPE html><html><body>" + body + "</body></html>");
+        context.Response.StatusCode = status;
+        context.Response.ContentType = "text/html; charset=utf-8";
+        context.Response.ContentLength64 = bytes.Length;
+        context.Response.OutputStream.Write(bytes);
+        context.Response.Close();
+    }
+
     private static void Reply(HttpListenerContext context, JsonObject reply)
     {
         var bytes = Encoding.UTF8.GetBytes(reply.ToJsonString());
@@ -242,5 +352,14 @@ class VendorServer
         context.Response.Close();
     }
 
-    private record Order(string CheckoutId, string ProductId, string Email, string LicenceCode);
+    private record Order(string OrderId, string ProductId, string Email, string LicenceCode);
+
+    private class PendingCheckout(string productId, string email, string amount, string currency)
+    {
+        public string ProductId { get; } = productId;
+        public string Email { get; } = email;
+        public string Amount { get; } = amount;
+        public string Currency { get; } = currency;
+        public Order Order { get; set; }
+    }
 }

@@ -14,29 +14,20 @@ namespace SelviTo.Tests
     {
         private const string Tracked = "write_key=write-key-500100 product=500100";
 
-        private static Func<string> ConfigureTrackedProduct()
-        {
-            RalvinoSettings.Default.AnalyticsOptedIn = true;
-            var output = Sdk.ServerOutputFromNow();
-            Sdk.ConfigureCatalogueProduct("500100");
-            Assert.True(Sdk.PumpUntil(() => output().Contains("event PSDK.Licensing.Start " + Tracked)));
-            return output;
-        }
-
         [Fact]
         public void Configure_StoresTheAnalyticsKeysAndTracksTheLaunch()
         {
             RalvinoSettings.Default.AnalyticsPlans = RalvinoSettings.Default.AnalyticsWriteKeys = "";
             RalvinoSettings.Default.FirstLaunch = true;
 
-            var output = ConfigureTrackedProduct();
+            var output = Sdk.ConfigureTrackedProduct();
 
             Assert.Equal("plan-500100", JsonConvert.DeserializeObject<Dictionary<string, string>>(RalvinoSettings.Default.AnalyticsPlans)["500100"]);
             Assert.Equal("write-key-500100", JsonConvert.DeserializeObject<Dictionary<string, string>>(RalvinoSettings.Default.AnalyticsWriteKeys)["500100"]);
             Assert.Contains("event PSDK.Install " + Tracked, output());
             Assert.Contains("event PSDK.Launch " + Tracked, output());
 
-            var again = ConfigureTrackedProduct();
+            var again = Sdk.ConfigureTrackedProduct();
             Assert.Contains("event PSDK.Launch " + Tracked, again());
             Assert.True(Sdk.PumpUntil(() => again().Contains("event App.launched " + Tracked)));
             Assert.DoesNotContain("PSDK.Install", again());
@@ -45,7 +36,7 @@ namespace SelviTo.Tests
         [Fact]
         public void Tracking_StopsForAProductWithoutAnalytics()
         {
-            ConfigureTrackedProduct();
+            Sdk.ConfigureTrackedProduct();
             Sdk.ConfigureCatalogueProduct("500200");
             Sdk.PumpUntil(() => false, 1000);
             var output = Sdk.ServerOutputFromNow();
@@ -59,7 +50,7 @@ namespace SelviTo.Tests
         [Fact]
         public void Track_SendsCustomEventsAndRefusesTheSdksOwnPrefix()
         {
-            var output = ConfigureTrackedProduct();
+            var output = Sdk.ConfigureTrackedProduct();
             var analytics = new AnalyticsHelper();
 
             analytics.Track("Exported", new Dictionary<string, string> { { "format", "png" } });
@@ -71,7 +62,7 @@ namespace SelviTo.Tests
         [Fact]
         public void DisableTracking_StopsSendingUntilEnabledAgain()
         {
-            ConfigureTrackedProduct();
+            Sdk.ConfigureTrackedProduct();
             var analytics = new AnalyticsHelper();
             var output = Sdk.ServerOutputFromNow();
 
@@ -87,12 +78,12 @@ namespace SelviTo.Tests
         [Fact]
         public void EnableOptIn_AsksUntilTheUserHasAnswered()
         {
-            ConfigureTrackedProduct();
+            Sdk.ConfigureTrackedProduct();
             var analytics = new AnalyticsHelper();
             RalvinoSettings.Default.AnalyticsOptInSetByUser = false;
 
-            var asked = AnswerNextQuestion("No", analytics.EnableOptIn);
-            Assert.Equal("Help improve this application", asked);
+            var asked = Sdk.OnNextWindow<Form>(box => Click(box, "No"), analytics.EnableOptIn);
+            Assert.Equal("Help improve this application", asked.Text);
             Assert.False(RalvinoSettings.Default.AnalyticsOptedIn);
             Assert.True(RalvinoSettings.Default.AnalyticsOptInSetByUser);
 
@@ -100,7 +91,7 @@ namespace SelviTo.Tests
             Assert.False(RalvinoSettings.Default.AnalyticsOptedIn);
 
             RalvinoSettings.Default.AnalyticsOptInSetByUser = false;
-            AnswerNextQuestion("Yes", analytics.EnableOptIn);
+            Sdk.OnNextWindow<Form>(box => Click(box, "Yes"), analytics.EnableOptIn);
             Assert.True(RalvinoSettings.Default.AnalyticsOptedIn);
         }
 
@@ -116,29 +107,9 @@ namespace SelviTo.Tests
             Assert.NotEqual("Unknown", device.GetModelName());
         }
 
-        /// <summary>
-        /// Clicks the named button of the message box that the action shows, and returns its title.
-        /// </summary>
-        private static string AnswerNextQuestion(string button, Action action)
+        internal static void Click(Form box, string button)
         {
-            string text = null;
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                var box = Application.OpenForms.Cast<Form>().LastOrDefault();
-                var answer = box?.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == button);
-                if (answer != null)
-                {
-                    timer.Stop();
-                    text = box.Text;
-                    answer.PerformClick();
-                }
-            };
-            timer.Start();
-            action();
-            timer.Dispose();
-            Assert.NotNull(text);
-            return text;
+            box.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == button).PerformClick();
         }
     }
 }

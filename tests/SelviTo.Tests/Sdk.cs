@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using System.Diagnostics;
@@ -98,7 +99,7 @@ namespace SelviTo.Tests
             File.Delete(ProductFilePath(productId, ".padl"));
             File.Delete(ProductFilePath(productId, ".spadl"));
             Util.ServiceLocator.ServiceLocator.Locator.GetInstance<Security.ICredentialManager>().RemoveCredential(productId);
-            Ralvino.Configure(ApiKey, VendorId, productId, config ?? new NorroZoConfig());
+            Ralvino.Configure(ApiKey, VendorId, productId, config ?? new NorroZoConfig { ProductName = "Photo Studio" });
             return Ralvino.Instance.Product;
         }
 
@@ -116,6 +117,59 @@ namespace SelviTo.Tests
             finally
             {
                 UrlManager.Instance.ServerUrl = original;
+            }
+        }
+
+        /// <summary>
+        /// Starts the SDK for the catalogue's product 500100 and waits until its analytics are
+        /// set up; returns the server's output from before the start.
+        /// </summary>
+        public static Func<string> ConfigureTrackedProduct()
+        {
+            RalvinoSettings.Default.AnalyticsOptedIn = true;
+            var output = ServerOutputFromNow();
+            ConfigureCatalogueProduct("500100");
+            Assert.True(PumpUntil(() => output().Contains("event PSDK.Licensing.Start write_key=write-key-500100")));
+            return output;
+        }
+
+        /// <summary>
+        /// Acts on the next window of type T that opens while the call runs (a modal one
+        /// included), and returns it.
+        /// </summary>
+        public static T OnNextWindow<T>(Action<T> act, Action call) where T : Form
+        {
+            var before = Application.OpenForms.OfType<T>().ToList();
+            T seen = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var window = Application.OpenForms.OfType<T>().LastOrDefault(f => !before.Contains(f) && f.Visible);
+                if (window != null)
+                {
+                    timer.Stop();
+                    seen = window;
+                    act(window);
+                }
+            };
+            timer.Start();
+            call();
+            PumpUntil(() => seen != null, 10000);
+            timer.Dispose();
+            Assert.NotNull(seen);
+            return seen;
+        }
+
+        public static T Find<T>(Control root, string name) where T : Control
+        {
+            return root.Controls.Find(name, true).OfType<T>().Single();
+        }
+
+        public static void CloseWindows()
+        {
+            foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+            {
+                form.Close();
             }
         }
 
