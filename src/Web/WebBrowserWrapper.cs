@@ -4,7 +4,7 @@ namespace SelviTo.Web
 {
     /// <summary>
     /// IWebBrowser over the WinForms WebBrowser that the designer creates; Browser must be set
-    /// before any other member is used.
+    /// once, before any other member is used.
     /// </summary>
     internal class WebBrowserWrapper : IWebBrowser
     {
@@ -18,11 +18,6 @@ namespace SelviTo.Web
             get { return browser; }
             set
             {
-                if (browser != null)
-                {
-                    browser.Navigating -= Browser_Navigating;
-                    browser.DocumentCompleted -= Browser_DocumentCompleted;
-                }
                 browser = value;
                 browser.Navigating += Browser_Navigating;
                 browser.DocumentCompleted += Browser_DocumentCompleted;
