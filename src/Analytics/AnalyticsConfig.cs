@@ -42,8 +42,8 @@ namespace SelviTo.Analytics
                         return;
                     }
 
-                    // If no entry is "analytics", or its plan is null, the continuation is never
-                    // called.
+                    // The first "analytics" entry with a plan is used. Without one, tracking stops
+                    // and the continuation reports false.
                     foreach (Response t in result.Response.response)
                     {
                         if (t.tool.Equals("analytics"))
@@ -88,9 +88,13 @@ namespace SelviTo.Analytics
                                 {
                                     continuation(s);
                                 });
+                                return;
                             }
                         }
                     }
+
+                    ServiceLocator.Locator.GetInstance<ITracker>().Stop();
+                    continuation(false);
                 }
                 else
                 {

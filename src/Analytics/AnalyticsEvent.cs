@@ -30,7 +30,7 @@ namespace SelviTo.Analytics
             var dateTime = DateTime.UtcNow;
             // The value is UTC, so the literal Z is correct. The format has whole seconds only,
             // for example "2024-01-05T09:03:07Z".
-            this.Timestamp = dateTime.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            this.Timestamp = dateTime.ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -73,10 +73,10 @@ namespace SelviTo.Analytics
             payload.Add("actor", deviceInfo.GetDeviceIdentifier());
             
 
-            // Add throws if a caller property uses a name already set above, such as "OS.Type".
+            // A caller property with a name already set above, such as "OS.Type", replaces it.
             foreach (var p in this.Properties)
             {
-                applicationProperties.Add(p.Key, p.Value);
+                applicationProperties[p.Key] = p.Value;
             }
 
             payload.Add("properties", applicationProperties);

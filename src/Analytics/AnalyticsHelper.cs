@@ -20,6 +20,14 @@ namespace SelviTo.Analytics
         /// </summary>
         void IAnalyticsHelper.StartTrackingForProduct(NorroZo product)
         {
+            // Upgrade copies settings saved by an earlier version, before they are read or changed
+            // below.
+            if (!RalvinoSettings.Default.ApplicationVersion.Equals(AssemblyHelper.GetEntryAssemblyVersion().ToString()))
+            {
+                RalvinoSettings.Default.Upgrade();
+                RalvinoSettings.Default.Save();
+            }
+
             if (RalvinoSettings.Default.FirstLaunch)
             {
                 ServiceLocator.Locator.GetInstance<ITracker>().AddEvent("PSDK.Install", null);
@@ -32,13 +40,10 @@ namespace SelviTo.Analytics
             RalvinoSettings.Default.LaunchCounter += 1;
             RalvinoSettings.Default.Save();
 
-            // Upgrade copies settings saved by an earlier version. So PreviousVersion below reads
-            // the value after that copy, and the new version is stored afterwards.
+            // PreviousVersion below reads the value that Upgrade copied, and the new version is
+            // stored afterwards.
             if (!RalvinoSettings.Default.ApplicationVersion.Equals(AssemblyHelper.GetEntryAssemblyVersion().ToString()))
             {
-                RalvinoSettings.Default.Upgrade();
-                RalvinoSettings.Default.Save();
-
                 Dictionary<string, string> updateProperties = new Dictionary<string, string>()
                 {
                     {"Update.PreviousVersion", RalvinoSettings.Default.ApplicationVersion},
@@ -64,12 +69,10 @@ namespace SelviTo.Analytics
 
         internal void Payment(decimal amount, string currency, string productId)
         {
-            // The amount is formatted with the current culture, so the decimal separator depends
-            // on the machine.
             Dictionary<string, string> paymentProperties = new Dictionary<string, string>()
             {
                 {"Payment.Store", ""},
-                {"$sale_value", amount.ToString()},
+                {"$sale_value", amount.ToString(System.Globalization.CultureInfo.InvariantCulture)},
                 {"$sale_currency", currency},
                 {"Payment.Product", productId},
             };

@@ -103,6 +103,8 @@ namespace SelviTo.Api
                 ServiceLocator.Locator.GetInstance<ITlsChecker>().TestForTLSVersion(payloadUrl);
 
                 var webClient = ServiceLocator.Locator.GetInstance<IWebClient>();
+                var answered = false;
+                Action<ApiResponse<T>> answer = r => { answered = true; continuation(r); };
                     // A new handler is attached on every call. If the locator hands back a shared
                     // client, earlier handlers fire again on later completions.
                     webClient.UploadValuesCompleted += (o, e) =>
@@ -116,17 +118,18 @@ namespace SelviTo.Api
                                                                // ProcessAnalyticsResponse.
                                                                if (endpoint == "tools/list")
                                                                {
-                                                                   this.ProcessAnalyticsResponse(result, continuation);
+                                                                   this.ProcessAnalyticsResponse(result, answer);
                                                                }
                                                                else
                                                                {
-                                                                   this.ProcessApiResponse(result, continuation);
+                                                                   this.ProcessApiResponse(result, answer);
                                                                }
                                                            }
-                                                           catch (Exception ex)
+                                                           catch (Exception ex) when (!answered)
                                                            {
                                                                // A failed request or an unreadable reply reaches
-                                                               // the continuation as a failure.
+                                                               // the continuation as a failure; an exception of
+                                                               // the continuation itself is not answered again.
                                                                apiResponse.Exception = e?.Error ?? ex;
                                                                continuation(apiResponse);
                                                            }
@@ -175,10 +178,20 @@ namespace SelviTo.Api
                 ServiceLocator.Locator.GetInstance<ITlsChecker>().TestForTLSVersion(payloadUrl);
 
                 var webClient = ServiceLocator.Locator.GetInstance<IWebClient>();
+                var answered = false;
+                Action<ApiResponse<T>> answer = r => { answered = true; continuation(r); };
                     webClient.DownloadStringCompleted += (o, e) =>
                                                          {
-                                                             result = e?.Result;
-                                                             this.ProcessCheckoutApiResponse(result, continuation);
+                                                             try
+                                                             {
+                                                                 result = e?.Result;
+                                                                 this.ProcessCheckoutApiResponse(result, answer);
+                                                             }
+                                                             catch (Exception ex) when (!answered)
+                                                             {
+                                                                 apiResponse.Exception = e?.Error ?? ex;
+                                                                 continuation(apiResponse);
+                                                             }
                                                          };
 
                     webClient.DownloadStringAsync(new Uri(payloadUrl), null);
@@ -206,29 +219,26 @@ namespace SelviTo.Api
         {
             ApiResponse<T> apiResponse = new ApiResponse<T>() { Success = false};
 
-            var x = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
-
             try
             {
+                var x = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
+
                 apiResponse = JsonConvert.DeserializeObject<ApiResponse<T>>(result);
 
                 if (!apiResponse.Success)
                 {
                     // When a reply has Success false and no error object, this line throws. The
-                    // catch below then hands the continuation a fresh failed response.
+                    // catch below then sets Exception on that failed response.
                     LastErrorMessage = apiResponse.Error.Message;
                 }
-                
-                continuation(apiResponse);
-
-                return apiResponse;
             }
             catch (Exception ex)
             {
                 apiResponse.Exception = ex;
-                continuation(apiResponse);
-                return apiResponse;
             }
+
+            continuation(apiResponse);
+            return apiResponse;
         }
 
         /// <summary>
@@ -247,6 +257,8 @@ namespace SelviTo.Api
 
             if (!apiResponse.Success)
             {
+                // A failed reply has the usual envelope, with its error object.
+                apiResponse.Error = JsonConvert.DeserializeObject<ApiResponse<object>>(result).Error;
                 LastErrorMessage = apiResponse.Error.Message;
             }
 
@@ -257,7 +269,7 @@ namespace SelviTo.Api
 
         /// <summary>
         /// Unlike ProcessApiResponse, this method has no catch. A parse failure or a null reply
-        /// throws inside the download completion handler.
+        /// throws inside the download completion handler, which hands it to the continuation.
         /// </summary>
         public ApiResponse<T> ProcessCheckoutApiResponse<T>(string result, Action<ApiResponse<T>> continuation)
         {

@@ -36,6 +36,7 @@ namespace SelviTo.IO
         {
             get
             {
+                this.file.Refresh();
                 return this.file.Exists;
             }
         }

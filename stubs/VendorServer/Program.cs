@@ -125,9 +125,9 @@ class VendorServer
             case Constants.ENDPOINT_TOOLS_LIST:
                 var tools = new JsonArray();
                 var plan = (string)product["analytics"]?["plan_uid"];
-                if (plan != null)
+                if (product["analytics"] != null)
                 {
-                    tools.Add(new JsonObject { ["tool"] = "analytics", ["plan"] = new JsonObject { ["uid"] = plan } });
+                    tools.Add(new JsonObject { ["tool"] = "analytics", ["plan"] = plan == null ? null : new JsonObject { ["uid"] = plan } });
                 }
                 return Success(tools);
             case Constants.ENDPOINT_TOOLS_KEYS:
@@ -303,14 +303,16 @@ class VendorServer
     }
 
     /// <summary>
-    /// Writes one line per event: its action, its write key and the product that key belongs to.
+    /// Writes one line per event: its action, its write key, the product that key belongs to, its
+    /// timestamp and, for a sale, the sale value.
     /// </summary>
     private void Track(string body)
     {
         var analyticsEvent = JsonNode.Parse(body);
         var writeKey = (string)analyticsEvent["write_key"];
         var product = Products.FirstOrDefault(p => (string)p.Value["analytics"]?["write_key"] == writeKey).Key ?? "unknown";
-        Console.WriteLine($"event {analyticsEvent["action_name"]} write_key={writeKey} product={product}");
+        var sale = analyticsEvent["properties"]?["$sale_value"];
+        Console.WriteLine($"event {analyticsEvent["action_name"]} write_key={writeKey} product={product} timestamp={analyticsEvent["timestamp"]}" + (sale == null ? "" : $" sale_value={sale}"));
     }
 
     private static JsonObject Success(JsonNode response)

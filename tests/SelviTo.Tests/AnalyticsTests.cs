@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using SelviTo.Analytics;
@@ -36,15 +39,41 @@ namespace SelviTo.Tests
         [Fact]
         public void Tracking_StopsForAProductWithoutAnalytics()
         {
-            Sdk.ConfigureTrackedProduct();
-            Sdk.ConfigureCatalogueProduct("500200");
-            Sdk.PumpUntil(() => false, 1000);
-            var output = Sdk.ServerOutputFromNow();
+            // 500200 has no tools; 500300 has the analytics tool without a plan.
+            foreach (var product in new[] { "500200", "500300" })
+            {
+                Sdk.ConfigureTrackedProduct();
+                Sdk.ConfigureCatalogueProduct(product);
+                Sdk.PumpUntil(() => false, 1000);
+                var output = Sdk.ServerOutputFromNow();
 
-            new AnalyticsHelper().Track("Exported", null);
+                new AnalyticsHelper().Track("Exported", null);
 
-            Sdk.PumpUntil(() => false, 1000);
-            Assert.DoesNotContain("PSDK.Custom.Exported", output());
+                Sdk.PumpUntil(() => false, 1000);
+                Assert.DoesNotContain("PSDK.Custom.Exported", output());
+            }
+        }
+
+        [Fact]
+        public void Payment_IsSentInTheServersFormatWhateverTheCulture()
+        {
+            var output = Sdk.ConfigureTrackedProduct();
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("fi-FI");
+            try
+            {
+                new AnalyticsHelper().Payment(19.99m, "USD", "500100");
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.True(Sdk.PumpUntil(() => output().Contains("event PSDK.Payment")));
+            var sent = Regex.Match(output(), "event PSDK.Payment " + Tracked + " timestamp=(\\S+) sale_value=(\\S+)");
+            var timestamp = DateTime.ParseExact(sent.Groups[1].Value, "yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
+            Assert.InRange(DateTime.UtcNow - timestamp, TimeSpan.Zero, TimeSpan.FromMinutes(1));
+            Assert.Equal("19.99", sent.Groups[2].Value);
         }
 
         [Fact]

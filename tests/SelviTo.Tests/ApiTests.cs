@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Net;
 using SelviTo.Api;
 using SelviTo.Product;
+using SelviTo.Util.ServiceLocator;
 using Xunit;
 
 namespace SelviTo.Tests
@@ -99,6 +102,31 @@ namespace SelviTo.Tests
 
             Assert.False(result.Item1);
             Assert.Equal("No orders were found for nobody@example.com.", result.Item2);
+
+            Sdk.WithServerAt("http://127.0.0.1:9/", () =>
+                result = Sdk.Wait<Tuple<bool, string>>(done => { product.RecoverActivationWithEmail("nobody@example.com", (ok, message) => done(Tuple.Create(ok, message))); return true; }));
+            Assert.False(result.Item1);
+            Assert.False(string.IsNullOrEmpty(result.Item2));
+        }
+
+        [Fact]
+        public void Replies_ThatReportAFailureOrCannotBeRead_ReachTheContinuationOnce()
+        {
+            Sdk.Configure();
+            var values = new NameValueCollection { { "api_key", Sdk.ApiKey }, { "vendor_id", Sdk.VendorId }, { "product_id", "999" } };
+
+            var tools = Sdk.Wait<ApiResponse<AnalyticsResponse>>(done => { ServiceLocator.Locator.GetInstance<IRalvinoApi>().MakeApiRequestAsync("tools/list", values, done); return true; });
+            Assert.False(tools.Success);
+            Assert.Null(tools.Exception);
+            Assert.Equal("The product 999 does not exist.", tools.Error.Message);
+
+            foreach (var reply in new[] { "<html>Bad gateway</html>", null })
+            {
+                var answers = new List<ApiResponse<ProductResponse>>();
+                new RalvinoApi().ProcessApiResponse<ProductResponse>(reply, answers.Add);
+                Assert.False(Assert.Single(answers).Success);
+                Assert.NotNull(answers[0].Exception);
+            }
         }
 
         [Fact]

@@ -88,6 +88,19 @@ namespace SelviTo.Tests
         }
 
         [Fact]
+        public void ProductFile_WrittenAfterItWasFoundMissing_CanBeDeleted()
+        {
+            var file = ServiceLocator.Locator.Container.With<string>(Sdk.NewProductId() + ".padl").GetInstance<IO.IFile>();
+            Assert.False(file.Exists);
+
+            file.Write("{}");
+            Assert.True(file.Exists);
+
+            file.DeleteFile();
+            Assert.False(File.Exists(file.FilePath));
+        }
+
+        [Fact]
         public void ScalingFactor_IsMeasuredOnThisDisplay()
         {
             Sdk.Configure();
