@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Web;
 using System.Windows.Forms;
 using SelviTo.Checkout;
@@ -33,20 +34,35 @@ namespace SelviTo.Tests
             request.Method = "POST";
             request.AllowAutoRedirect = false;
             request.ContentType = "application/x-www-form-urlencoded";
-            using (var body = new StreamWriter(request.GetRequestStream()))
+            return OffUiThread(() =>
             {
-                body.Write("amount=19.99&email=" + HttpUtility.UrlEncode(email));
-            }
-            using (var response = request.GetResponse())
-            {
-                return new Uri(page, response.Headers["Location"]).ToString();
-            }
+                using (var body = new StreamWriter(request.GetRequestStream()))
+                {
+                    body.Write("amount=19.99&email=" + HttpUtility.UrlEncode(email));
+                }
+                using (var response = request.GetResponse())
+                {
+                    return new Uri(page, response.Headers["Location"]).ToString();
+                }
+            });
         }
 
         private static void Pay(string completionUrl)
         {
             var checkoutId = HttpUtility.ParseQueryString(new Uri(completionUrl).Query)["checkout_id"];
-            new WebClient().UploadString(UrlManager.Instance.ServerUrl + "test/pay?checkout_id=" + checkoutId, "");
+            OffUiThread(() => new WebClient().UploadString(UrlManager.Instance.ServerUrl + "test/pay?checkout_id=" + checkoutId, ""));
+        }
+
+        /// <summary>
+        /// Makes a blocking request on another thread while the test's UI thread goes on handling
+        /// its messages: the SDK's pending requests finish there, and until they do, their
+        /// connections are not free for this one.
+        /// </summary>
+        private static T OffUiThread<T>(Func<T> request)
+        {
+            var task = Task.Run(request);
+            Sdk.PumpUntil(() => task.IsCompleted);
+            return task.Result;
         }
 
         private static void BrowserNavigates(CheckoutForm form, string url)
@@ -74,7 +90,7 @@ namespace SelviTo.Tests
             var query = HttpUtility.ParseQueryString(new Uri(url).Query);
             Assert.Equal(new[] { "buyer@example.com", "GB", "SAVE10", options.PassThroughData, "en", "dark", "USD:5.00:auth-1" },
                 new[] { query["email"], query["country"], query["coupon"], query["passthrough"], query["locale"], query["display_mode_theme"], query["prices"] });
-            var page = new WebClient().DownloadString(url);
+            var page = OffUiThread(() => new WebClient().DownloadString(url));
             Assert.Contains("5.00 USD", page);
             form.Close();
         }
