@@ -162,7 +162,7 @@ namespace SelviTo.Api
             string result = null;
             ApiResponse<T> apiResponse = new ApiResponse<T>() { Success = false };
 
-            string payloadUrl  = payloadUrl = UrlManager.Instance.CheckoutApiUrl + endpoint;
+            string payloadUrl = UrlManager.Instance.CheckoutApiUrl + endpoint;
 
             // apiParams cannot be null here, because its Count is read. An empty collection leaves
             // the URL with no query string.
@@ -221,8 +221,6 @@ namespace SelviTo.Api
 
             try
             {
-                var x = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
-
                 apiResponse = JsonConvert.DeserializeObject<ApiResponse<T>>(result);
 
                 if (!apiResponse.Success)
@@ -249,7 +247,6 @@ namespace SelviTo.Api
         {
             ApiResponse<T> apiResponse = new ApiResponse<T>() { Success = false };
 
-            var x = JsonConvert.DeserializeObject<Dictionary<string, object>>(result);
             var data = JsonConvert.DeserializeObject<T>(result);
 
             apiResponse.Success = (data as AnalyticsResponse).success;
