@@ -97,7 +97,7 @@ namespace SelviTo.Checkout
             set { _processStatus = value; }
         }
 
-        public string WebBrowserVersion { get { return controller.WebBrowserVersion; }private set { WebBrowserVersion = value; } }
+        public string WebBrowserVersion { get { return controller.WebBrowserVersion; } }
 
         public event TransactionCompleteEventHandler TransactionCompleteEvent;
 
@@ -195,27 +195,20 @@ namespace SelviTo.Checkout
         private void SendError_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Fire this on main UI thread, to allow "sane" version of this control.
-            var request = new TransactionErrorEventArgs();
-            request.Error = e.Result as string;
-            TransactionErrorEvent?.Invoke(this, request);
+            var args = new TransactionErrorEventArgs();
+            args.Error = e.Result as string;
+            TransactionErrorEvent?.Invoke(this, args);
         }
 
         internal void FireTransactionCompleteEvent(TransactionCompleteEventArgs e)
         {
-            var request = new TransactionCompleteEventArgs();
-            request.ProductID = e.ProductID;
-            request.UserEmail = e.UserEmail;
-            request.UserCountry = e.UserCountry;
-            request.LicenseCode = e.LicenseCode;
-            request.OrderID = e.OrderID;
-            request.ProcessStatus = e.ProcessStatus;
             TransactionCompleteEvent?.Invoke(this, e);
         }
 
         internal void FireTransactionBeginEvent()
         {
-            var request = new TransactionBeginEventArgs();
-            TransactionBeginEvent?.Invoke(this, request);
+            var args = new TransactionBeginEventArgs();
+            TransactionBeginEvent?.Invoke(this, args);
         }
 
         internal void FirePageSubmittedEvent(PageSubmittedEventArgs e)
