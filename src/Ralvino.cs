@@ -111,7 +111,7 @@ namespace SelviTo
         {
             set
             {
-                ((ICheckout)this.CheckoutForm).UserSubmittedEmail = value;
+                this.CheckoutForm.UserSubmittedEmail = value;
             }
         }
 
@@ -425,7 +425,7 @@ namespace SelviTo
             SetupLicenseRecoveryForm();
             LicenseRecoveryForm.Product = product;
 
-            if (LicenseRecoveryForm as LicenseRecoveryForm != null)
+            if (LicenseRecoveryForm is LicenseRecoveryForm)
             {
                 properties.Add("dialog_source", "ralvino");
             }
