@@ -25,7 +25,7 @@ namespace SelviTo.Analytics
 
                 // Loopback is excluded. The choice then prefers interfaces that are up, then
                 // Ethernet or Wi-Fi, then any interface.
-                var networkInterfaces = NetworkInterface.GetAllNetworkInterfaces().Where(nic => nic.NetworkInterfaceType != NetworkInterfaceType.Loopback).Select<NetworkInterface, NetworkInterface>(nic => nic);
+                var networkInterfaces = NetworkInterface.GetAllNetworkInterfaces().Where(nic => nic.NetworkInterfaceType != NetworkInterfaceType.Loopback);
 
                 if (networkInterfaces.Count() > 0)
                 {
@@ -38,12 +38,12 @@ namespace SelviTo.Analytics
                     }
                     else
                     {
-                        var wirelessOrWindowsNics = networkInterfaces.Where(n => n.NetworkInterfaceType == NetworkInterfaceType.Ethernet ||
+                        var ethernetOrWirelessNics = networkInterfaces.Where(n => n.NetworkInterfaceType == NetworkInterfaceType.Ethernet ||
                                                                     n.NetworkInterfaceType == NetworkInterfaceType.Wireless80211);
 
-                        if (wirelessOrWindowsNics.Count() > 0)
+                        if (ethernetOrWirelessNics.Count() > 0)
                         {
-                            bytes = wirelessOrWindowsNics.Select(nic => nic.GetPhysicalAddress().GetAddressBytes()).FirstOrDefault();
+                            bytes = ethernetOrWirelessNics.Select(nic => nic.GetPhysicalAddress().GetAddressBytes()).FirstOrDefault();
                         }
                         else
                         {
