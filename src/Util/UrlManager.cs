@@ -26,7 +26,7 @@ namespace SelviTo.Util
 
         public string ApiUrl
         {
-            get { return ServerUrl == null ? "https://v3.vendorapi.example/3.2/" : ServerUrl + "3.2/"; }
+            get { return ServerUrl == null ? "https://v3.vendorapi.example/" + Constants.API_V3 + "/" : ServerUrl + Constants.API_V3 + "/"; }
         }
 
         public string CheckoutApiUrl
