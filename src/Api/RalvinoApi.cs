@@ -6,7 +6,6 @@ namespace SelviTo.Api
     using SelviTo.Util.ServiceLocator;
     using SelviTo.Web;
     using System;
-    using System.Collections.Generic;
     using System.Collections.Specialized;
     using System.Linq;
     using System.Reflection;
